@@ -30,7 +30,7 @@ namespace Flashlight2
         /// also tells lamp_Tick which way to flip next.
         /// </summary>
         private bool s_bot = true, s_fl = true;
-        string dir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+        string dir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
         private Rectangle rect_pos = new Rectangle(140, 308, 200, 60);
         private Rectangle rect_luce = new Rectangle(0, 0, 480, 390);
         private Image b0, b1, l0, l1, l2, p1, p0, p_1, background;
