@@ -209,29 +209,18 @@ namespace Flashlight3.Tests
             }
         }
 
-        [Fact]
-        public void OffOnExitItemTogglesAndIsSavedAtOnce()
+        [Theory]
+        [InlineData(1, "OffOnExit")]
+        [InlineData(2, "RememberConfig")]
+        public void OptionItemTogglesAndIsSavedAtOnce(int item, string value)
         {
             using (Phone phone = Phone.Start())
             {
-                phone.MenuAt(1, 1).PerformClick();
-                Assert.False(phone.MenuAt(1, 1).Checked);
-                Assert.Equal(0, Phone.Saved("OffOnExit"));
-                phone.MenuAt(1, 1).PerformClick();
-                Assert.Equal(1, Phone.Saved("OffOnExit"));
-            }
-        }
-
-        [Fact]
-        public void RememberConfigItemTogglesAndIsSavedAtOnce()
-        {
-            using (Phone phone = Phone.Start())
-            {
-                phone.MenuAt(1, 2).PerformClick();
-                Assert.False(phone.MenuAt(1, 2).Checked);
-                Assert.Equal(0, Phone.Saved("RememberConfig"));
-                phone.MenuAt(1, 2).PerformClick();
-                Assert.Equal(1, Phone.Saved("RememberConfig"));
+                phone.MenuAt(1, item).PerformClick();
+                Assert.False(phone.MenuAt(1, item).Checked);
+                Assert.Equal(0, Phone.Saved(value));
+                phone.MenuAt(1, item).PerformClick();
+                Assert.Equal(1, Phone.Saved(value));
             }
         }
 
