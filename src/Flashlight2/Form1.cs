@@ -464,7 +464,7 @@ namespace Flashlight2
         private void premuto_p_Tick(object sender, EventArgs e)
         {
             premuto_p.Interval = 350;
-            if (lamp.Interval != (100))
+            if (lamp.Interval != 100)
                 lamp.Interval -= 100;
             else
             {
@@ -594,7 +594,7 @@ namespace Flashlight2
                 IntPtr gfxDC = gfx.GetHdc();
                 // 0x00CC0020 is the GDI SRCCOPY raster operation, a plain copy of the 480x800
                 // desktop area.
-                if (BitBlt(gfxDC, 0, 0, 480, 800, desktopDC, 0, 0, (uint)(0x00CC0020)) != 0)
+                if (BitBlt(gfxDC, 0, 0, 480, 800, desktopDC, 0, 0, 0x00CC0020) != 0)
                 {
                     gfx.ReleaseHdc(gfxDC);
                     return true;
