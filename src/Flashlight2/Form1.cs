@@ -532,38 +532,38 @@ namespace Flashlight2
                 //------------------------------ TESTO
                 using (SolidBrush sb = new SolidBrush(Color.White))
                 {
-                    string VersionFolders = "Flashlight";
-                    SizeF VerFol;
-                    using (Font FontVersion = new Font("Tahoma", 14, FontStyle.Regular))
+                    string text = "Flashlight";
+                    SizeF textSize;
+                    using (Font font = new Font("Tahoma", 14, FontStyle.Regular))
                     {
-                        VerFol = gr.MeasureString(VersionFolders, FontVersion);
+                        textSize = gr.MeasureString(text, font);
                         // Centred horizontally: a 200 px wide string starts at (480 - 200) / 2 =
                         // 140.
-                        gr.DrawString(VersionFolders, FontVersion, sb, (480 - VerFol.Width) / 2, 290);
+                        gr.DrawString(text, font, sb, (480 - textSize.Width) / 2, 290);
                     }
 
-                    using (Font FontVersion = new Font("Tahoma", 8, FontStyle.Regular))
+                    using (Font font = new Font("Tahoma", 8, FontStyle.Regular))
                     {
-                        VersionFolders = "per Acer S200";
-                        VerFol = gr.MeasureString(VersionFolders, FontVersion);
-                        gr.DrawString(VersionFolders, FontVersion, sb, (480 - VerFol.Width) / 2, 350);
-                        VersionFolders = "Versione 2.0 RC";
-                        VerFol = gr.MeasureString(VersionFolders, FontVersion);
-                        gr.DrawString(VersionFolders, FontVersion, sb, (480 - VerFol.Width) / 2, 380);
+                        text = "per Acer S200";
+                        textSize = gr.MeasureString(text, font);
+                        gr.DrawString(text, font, sb, (480 - textSize.Width) / 2, 350);
+                        text = "Versione 2.0 RC";
+                        textSize = gr.MeasureString(text, font);
+                        gr.DrawString(text, font, sb, (480 - textSize.Width) / 2, 380);
                     }
 
-                    using (Font FontVersion = new Font("Tahoma", 10, FontStyle.Regular))
+                    using (Font font = new Font("Tahoma", 10, FontStyle.Regular))
                     {
-                        VersionFolders = "by Jalvato";
-                        VerFol = gr.MeasureString(VersionFolders, FontVersion);
-                        gr.DrawString(VersionFolders, FontVersion, sb, (480 - VerFol.Width) / 2, 650);
+                        text = "by Jalvato";
+                        textSize = gr.MeasureString(text, font);
+                        gr.DrawString(text, font, sb, (480 - textSize.Width) / 2, 650);
                     }
 
-                    using (Font FontVersion = new Font("Tahoma", 9, FontStyle.Underline))
+                    using (Font font = new Font("Tahoma", 9, FontStyle.Underline))
                     {
-                        VersionFolders = "http://flashlight-author.example/";
-                        VerFol = gr.MeasureString(VersionFolders, FontVersion);
-                        gr.DrawString(VersionFolders, FontVersion, new SolidBrush(Color.MediumBlue), (480 - VerFol.Width) / 2, 690);
+                        text = "http://flashlight-author.example/";
+                        textSize = gr.MeasureString(text, font);
+                        gr.DrawString(text, font, new SolidBrush(Color.MediumBlue), (480 - textSize.Width) / 2, 690);
                     }
                 }
             }
