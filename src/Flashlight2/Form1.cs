@@ -185,8 +185,7 @@ namespace Flashlight2
                         // before the light goes off.
                         if (lamp.Enabled == true) // Spegni timer
                             lamp.Enabled = false;
-                        if (s_fl) // Flash spento, spengo illuminazione
-                            flashOff();
+                        flashOff(); // Spengo illuminazione
                     }
                     else  // ACCENDI
                     {

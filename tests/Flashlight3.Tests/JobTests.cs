@@ -115,9 +115,11 @@ namespace Flashlight3.Tests
         {
             using (Phone phone = Phone.Start("Pos", -1))
             {
+                Phone.WaitFor(() => (Phone.Register & Light) == 0);
                 phone.Tap(240, 500);
                 Assert.False(phone.Get<Timer>("lamp").Enabled);
                 Assert.Equal(0, Phone.Register & Light);
+                Assert.True(phone.Shows("FL_l0", 240, 100));
                 phone.Tap(240, 500);
                 Assert.True(phone.Get<Timer>("lamp").Enabled);
             }
