@@ -238,7 +238,8 @@ namespace Flashlight2
         {
             for (int ct = 21; ct < 29; ct++)
             {
-                gra_frm.DrawImage(new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"), rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
+                using (Bitmap frame = new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"))
+                    gra_frm.DrawImage(frame, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
                 System.Threading.Thread.Sleep(20);
             }
             // Only the final frame goes into the buffer, so a later repaint shows the new position
@@ -261,7 +262,8 @@ namespace Flashlight2
         {
             for (int ct = 12; ct < 20; ct++)
             {
-                gra_frm.DrawImage(new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"), rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
+                using (Bitmap frame = new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"))
+                    gra_frm.DrawImage(frame, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
                 System.Threading.Thread.Sleep(20);
             }
             gra_bg.DrawImage(p0, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
@@ -283,7 +285,8 @@ namespace Flashlight2
         {
             for (int ct = 21; ct > 11; ct--)
             {
-                gra_frm.DrawImage(new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"), rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
+                using (Bitmap frame = new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"))
+                    gra_frm.DrawImage(frame, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
                 System.Threading.Thread.Sleep(20);
             }
             gra_bg.DrawImage(p_1, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
@@ -309,7 +312,8 @@ namespace Flashlight2
         {
             for (int ct = 28; ct > 20; ct--)
             {
-                gra_frm.DrawImage(new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"), rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
+                using (Bitmap frame = new Bitmap(dir + "/FL_p" + ct.ToString() + ".png"))
+                    gra_frm.DrawImage(frame, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
                 System.Threading.Thread.Sleep(20);
             }
             gra_bg.DrawImage(p0, rect_pos, 0, 0, 200, 60, GraphicsUnit.Pixel, attr);
