@@ -124,6 +124,7 @@ namespace Flashlight2
                         s_fl = false;
                     }
                 }
+                subKey.Close();
             }
 #endregion
             // Initial off images. Form1_Activated replaces them once the form is shown.
@@ -380,6 +381,7 @@ namespace Flashlight2
             // without Closing.
             subKey = Registry.LocalMachine.CreateSubKey(@"Software\Ralvalor\Flashlight");
             subKey.SetValue("OffOnExit", menuItem4.Checked, RegistryValueKind.DWord);
+            subKey.Close();
         }
         private void menuItem5_Click(object sender, EventArgs e)
         {
@@ -387,6 +389,7 @@ namespace Flashlight2
 
             subKey = Registry.LocalMachine.CreateSubKey(@"Software\Ralvalor\Flashlight");
             subKey.SetValue("RememberConfig", menuItem5.Checked, RegistryValueKind.DWord);
+            subKey.Close();
         }
 
         private void Form1_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -401,6 +404,7 @@ namespace Flashlight2
                 subKey.SetValue("Interval", lamp.Interval, RegistryValueKind.DWord); // Salvo Interval
                 subKey.SetValue("FlashOnOff", s_bot, RegistryValueKind.DWord); // Salvo se acceso spento
                 subKey.SetValue("RememberConfig", menuItem5.Checked, RegistryValueKind.DWord);
+                subKey.Close();
             }
             if (menuItem4.Checked == true) // CLOSE AND SHUT DOWN FLASH
             {
