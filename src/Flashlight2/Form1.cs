@@ -570,7 +570,8 @@ namespace Flashlight2
                     {
                         text = "http://flashlight-author.example/";
                         textSize = gr.MeasureString(text, font);
-                        gr.DrawString(text, font, new SolidBrush(Color.MediumBlue), (480 - textSize.Width) / 2, 690);
+                        sb.Color = Color.MediumBlue;
+                        gr.DrawString(text, font, sb, (480 - textSize.Width) / 2, 690);
                     }
                 }
             }
@@ -616,6 +617,7 @@ namespace Flashlight2
             if (e.Y < 620)
             {
                 this.picBox_about.MouseUp -= new MouseEventHandler(picBox_MouseUp);
+                this.picBox_about.Image.Dispose();
                 this.picBox_about.Dispose();
 
                 this.WindowState = System.Windows.Forms.FormWindowState.Normal;
