@@ -586,6 +586,9 @@ namespace Flashlight2
         [DllImport("coredll", EntryPoint = "GetDC")]
         private static extern IntPtr GetDC(IntPtr hWnd);
 
+        [DllImport("coredll", EntryPoint = "ReleaseDC")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
         public Image BackgroundImage
         {
             get
@@ -600,12 +603,17 @@ namespace Flashlight2
             if (desktopDC != IntPtr.Zero)
             {
                 IntPtr gfxDC = gfx.GetHdc();
-                // 0x00CC0020 is the GDI SRCCOPY raster operation, a plain copy of the 480x800
-                // desktop area.
-                if (BitBlt(gfxDC, 0, 0, 480, 800, desktopDC, 0, 0, 0x00CC0020) != 0)
+                try
+                {
+                    // 0x00CC0020 is the GDI SRCCOPY raster operation, a plain copy of the 480x800
+                    // desktop area.
+                    if (BitBlt(gfxDC, 0, 0, 480, 800, desktopDC, 0, 0, 0x00CC0020) != 0)
+                        return true;
+                }
+                finally
                 {
                     gfx.ReleaseHdc(gfxDC);
-                    return true;
+                    ReleaseDC(IntPtr.Zero, desktopDC);
                 }
             }
             return false;
